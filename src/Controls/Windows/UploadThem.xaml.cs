@@ -23,7 +23,6 @@ using ValvoLio.MyClass;
 using ValvoLio.Controls.MyControls;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Accord.Video.FFMPEG;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Color = System.Windows.Media.Color;
 
