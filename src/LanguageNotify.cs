@@ -62,6 +62,13 @@ namespace ValvoLio
             { "Setting_FirmwareVersion", new[] { "固件版本", "Firmware version", "펌웨어 버전" } },
             { "Setting_Language", new[] { "语言", "Language", "언어" } },
             { "Setting_ResetLcd", new[] { "恢复屏幕默认设置", "Reset the screen", "화면 초기화" } },
+            { "Main_SystemInfo", new[] { "系统信息", "System", "시스템 정보" } },
+            { "Main_Layout", new[] { "屏幕布局", "Layout", "화면 배치" } },
+            { "Main_Themes", new[] { "主题", "Themes", "테마" } },
+            { "Main_Light", new[] { "灯光", "Light", "조명" } },
+            { "Main_Setting", new[] { "设置", "Settings", "설정" } },
+            { "Main_OpenFile", new[] { "打开图片、GIF或视频", "Open a picture, GIF or video", "사진, GIF 또는 동영상 열기" } },
+            { "Main_Media", new[] { "图片、GIF和视频", "Pictures, GIFs and videos", "사진, GIF 및 동영상" } },
         };
 
         /// <summary>
@@ -108,5 +115,12 @@ namespace ValvoLio
         public string Setting_FirmwareVersion { get { return Text(); } }
         public string Setting_Language { get { return Text(); } }
         public string Setting_ResetLcd { get { return Text(); } }
+        public string Main_SystemInfo { get { return Text(); } }
+        public string Main_Layout { get { return Text(); } }
+        public string Main_Themes { get { return Text(); } }
+        public string Main_Light { get { return Text(); } }
+        public string Main_Setting { get { return Text(); } }
+        public string Main_OpenFile { get { return Text(); } }
+        public string Main_Media { get { return Text(); } }
     }
 }
