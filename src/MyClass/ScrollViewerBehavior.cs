@@ -39,7 +39,7 @@ namespace ValvoLio.MyClass
                     if (newVal is double)
                     {
                         newValue = (double)newVal;
-                        scrollViewer.ScrollToHorizontalOffset(newValue);
+                        scrollViewer.ScrollToVerticalOffset(newValue);
                     }
                 }
             }
