@@ -32,7 +32,14 @@ namespace ValvoLio.Controls.Windows
         public bool OpenFile(string filePath)
         {
             vlc = new VLCPlayHelp();
-            return vlc.Play(filePath, false);
+            if (!vlc.Play(filePath, false)) return false;
+            // Waits (up to 5 s) for the pause at the first frame, so that the conversion's Play
+            // resumes playback rather than being paused by it.
+            for (int i = 0; i < 250 && vlc.mediaPlay.State != LibVLCSharp.Shared.VLCState.Paused; i++)
+            {
+                Thread.Sleep(20);
+            }
+            return true;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
