@@ -1,9 +1,10 @@
 /*
  * The program's link to the hardware service: one TCP connection on loopback. Each request is a
  * Send packet; the trailing int of every call is a timeout in ms, where 0 sends without waiting and
- * more waits for the service's reply of the same CommandNo. Every received packet is raised
- * through callBack on the receive thread. A request made while not connected first connects again
- * to the host and port given to Open.
+ * more waits for the service's reply of the same CommandNo. The receive thread completes the waiting
+ * requests and reads on; every received packet is raised through callBack on a pool thread, packet
+ * after packet in the order received, so a callBack that waits holds up no reply. A request made
+ * while not connected first connects again to the host and port given to Open.
  */
 using System;
 using System.Collections.Generic;
@@ -67,6 +68,7 @@ namespace DeviceHelp
             try
             {
                 var stream = tcp.GetStream();
+                Task raising = Task.CompletedTask;
                 Combination packet;
                 while ((packet = Combination.Read(stream)) != null)
                 {
@@ -79,12 +81,16 @@ namespace DeviceHelp
                             waiters.RemoveAt(i);
                         }
                     }
-                    try
+                    var received = packet;
+                    raising = raising.ContinueWith(t =>
                     {
-                        callBack?.Invoke(packet);
-                    }
-                    catch (Exception)
-                    { }
+                        try
+                        {
+                            callBack?.Invoke(received);
+                        }
+                        catch (Exception)
+                        { }
+                    });
                 }
             }
             catch (Exception)

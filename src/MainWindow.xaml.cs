@@ -1,8 +1,9 @@
 /*
  * The main window: one LCDConnectControl per screen, where a click selects that screen, and tabs
  * for the system page, the layout of the selected screen's items, its themes, the light page and
- * the settings. Selecting a screen raises GlobalObject.SelectLcdConfig_Changed, which rebuilds the
- * item slots and the theme tiles here and reloads the settings page's firmware version.
+ * the settings. Selecting a screen raises GlobalObject.SelectLcdConfig_Changed, which rewrites the
+ * screens' labels, rebuilds the item slots and the theme tiles here and reloads the settings page's
+ * firmware version.
  */
 using DeviceHelp;
 using Microsoft.Win32;
@@ -41,6 +42,7 @@ namespace ValvoLio
                 lcdPanel.Children.Add(control);
             }
             menuSelect.Click = MenuSelect_Click;
+            GlobalObject.SelectLcdConfig_Changed += LoadNames;
             GlobalObject.SelectLcdConfig_Changed += LoadSlots;
             GlobalObject.SelectLcdConfig_Changed += LoadThemes;
             SelectLcd(GlobalObject.NowSelectLcdconfig);
@@ -65,6 +67,17 @@ namespace ValvoLio
         }
 
         /// <summary>
+        /// Each screen's label from its config's name, which a reset sets back to the UUID.
+        /// </summary>
+        private void LoadNames(LcdConfig config)
+        {
+            foreach (LCDConnectControl control in lcdPanel.Children)
+            {
+                control.txtNo.Text = ((LcdConfig)control.Tag).LcdName;
+            }
+        }
+
+        /// <summary>
         /// One button per item slot of the screen's layout, captioned with its reading; the
         /// pressed one is the slot the menu sets.
         /// </summary>
@@ -74,6 +87,11 @@ namespace ValvoLio
             menuSelect.button = null;
             var layout = config?.GetDrawStacked(6) as DrawStacked6;
             if (layout == null) return;
+            // The preview has the screen's shape within 320x240 and shows its items at once.
+            double scale = System.Math.Min(320.0 / config.GetWidth(), 240.0 / config.GetHeight());
+            gridMove.drawItemCanvas.Width = config.GetWidth() * scale;
+            gridMove.drawItemCanvas.Height = config.GetHeight() * scale;
+            gridMove.ResetUI();
             foreach (var item in layout.items)
             {
                 var button = new CustomConectButton { Tag = item, Margin = new Thickness(0, 0, 10, 0), Padding = new Thickness(10, 4, 10, 4) };
@@ -119,7 +137,7 @@ namespace ValvoLio
             uploadThem.Show();
             uploadThem.Activate();
             uploadThem.UpdateLayout();
-            await uploadThem.OpenFile(dialog.FileName);
+            if (!await uploadThem.OpenFile(dialog.FileName)) uploadThem?.Hide();
         }
 
         /// <summary>

@@ -65,18 +65,21 @@ namespace LcdService
         }
 
         /// <summary>
-        /// The first network interface other than loopback: name, bytes received, bytes sent.
+        /// The network interface other than loopback with the most bytes received and sent: name,
+        /// bytes received, bytes sent.
         /// </summary>
         private static Tuple<string, long, long> Network()
         {
+            Tuple<string, long, long> busiest = null;
             foreach (var line in ReadText("/proc/net/dev").Split('\n').Skip(2))
             {
                 int colon = line.IndexOf(':');
                 if (colon < 0 || line.Substring(0, colon).Trim() == "lo") continue;
                 var fields = line.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                return Tuple.Create(line.Substring(0, colon).Trim(), (long)Number(fields[0]), (long)Number(fields[8]));
+                var net = Tuple.Create(line.Substring(0, colon).Trim(), (long)Number(fields[0]), (long)Number(fields[8]));
+                if (busiest == null || net.Item2 + net.Item3 > busiest.Item2 + busiest.Item3) busiest = net;
             }
-            return Tuple.Create("none", 0L, 0L);
+            return busiest ?? Tuple.Create("none", 0L, 0L);
         }
 
         public List<DataItem> ReadStatic()

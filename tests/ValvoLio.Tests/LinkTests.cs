@@ -40,6 +40,34 @@ namespace ValvoLio.Tests
         }
 
         [Fact]
+        public void ACallBackThatWaitsDoesNotHoldUpReplies()
+        {
+            var lcd = COMMHelp.Singleton.GetLcdConfigs(5000)[0];
+            var entered = new ManualResetEventSlim();
+            var versionReturned = new ManualResetEventSlim();
+            Action<ICombination> handler = p =>
+            {
+                entered.Set();
+                versionReturned.Wait(10000);
+            };
+            COMMHelp.Singleton.callBack += handler;
+            try
+            {
+                Assert.True(COMMHelp.Singleton.GetHardwareData(0));
+                Assert.True(entered.Wait(5000));
+                var watch = Stopwatch.StartNew();
+                var version = COMMHelp.Singleton.GetVersion(lcd, 3000);
+                Assert.True(watch.ElapsedMilliseconds < 1500);
+                Assert.Equal(0x00010002u, BitConverter.ToUInt32(version, 0));
+            }
+            finally
+            {
+                COMMHelp.Singleton.callBack -= handler;
+                versionReturned.Set();
+            }
+        }
+
+        [Fact]
         public void RenameMoveAndResetSurviveTheRoundTrip()
         {
             var configs = COMMHelp.Singleton.GetLcdConfigs(5000);

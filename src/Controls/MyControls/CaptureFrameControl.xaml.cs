@@ -44,6 +44,10 @@ namespace ValvoLio.Controls.MyControls
         private Bitmap bitmap;
         private VLCPlayHelp vlc;
         private WriteableBitmap videoFrame;
+        /// <summary>
+        /// The video frame CaptrueFrameBitmap handed out last, disposed here.
+        /// </summary>
+        private Bitmap handedFrame;
         private readonly DispatcherTimer frameTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(40) };
         /// <summary>
         /// Canvas units per source pixel.
@@ -128,11 +132,15 @@ namespace ValvoLio.Controls.MyControls
 
         /// <summary>
         /// The current frame: the picture or the whole GIF (callers select its frames), or a copy
-        /// of the video's current frame (null before the first one).
+        /// of the video's current frame (null before the first one). The control owns what it
+        /// returns: a video frame lasts until the next call, Stop or another file.
         /// </summary>
         public Bitmap CaptrueFrameBitmap()
         {
-            return fileType == FileType.video ? vlc.GetBitmap() : bitmap;
+            if (fileType != FileType.video) return bitmap;
+            handedFrame?.Dispose();
+            handedFrame = vlc.GetBitmap();
+            return handedFrame;
         }
 
         /// <summary>
@@ -201,6 +209,8 @@ namespace ValvoLio.Controls.MyControls
         public void Stop()
         {
             vlc?.Stop();
+            handedFrame?.Dispose();
+            handedFrame = null;
         }
 
         /// <summary>

@@ -38,6 +38,17 @@ namespace ValvoLio.Controls.MyControls
             // Field initializers run before this body, so brush0 already exists when the setter
             // applies the off look.
             State = false;
+            // A click anywhere in the window that holds this control closes the editor when it
+            // lands outside the label and the text box.
+            Loaded += (sender, e) =>
+            {
+                var window = Window.GetWindow(this);
+                if (window != null)
+                {
+                    window.PreviewMouseLeftButtonDown -= Window_MouseLeftButtonDown;
+                    window.PreviewMouseLeftButtonDown += Window_MouseLeftButtonDown;
+                }
+            };
         }
 
         #region 功能属性

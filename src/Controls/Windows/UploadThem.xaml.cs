@@ -179,6 +179,12 @@ namespace ValvoLio.Controls.Windows
                 { }
             };
             playDispatcher.Start();
+            // A close by the title bar stops playback and recording as Cancel does.
+            this.Closed += (sender, e) =>
+            {
+                this.captrue.Stop();
+                StopRecording();
+            };
         }
 
         private void videoPress_MouseDown(object sender, MouseButtonEventArgs e)
@@ -623,6 +629,7 @@ namespace ValvoLio.Controls.Windows
                     MessageBox.Show(LanguageNotify.Singleton.Topic_Error0);
                     return false;
                 }
+                ReleaseCapureInfo();
                 // Frames are rebuilt before loading, so they match the current configs and
                 // selection.
                 this.InitLcdUI();

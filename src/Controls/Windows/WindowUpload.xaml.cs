@@ -1,10 +1,12 @@
 /*
- * Converts a whole video into theme frames: the video plays once through VLCPlayHelp, and for
- * every 40 ms of playback the current frame goes through CaptrueImageHelp into the writers that
- * UploadThem prepared. The dialog shows the progress and closes with true at the end of the video,
- * or false when cancelled.
+ * Converts a whole video into theme frames: the first frame is taken from the pause at the start,
+ * then the video plays once through VLCPlayHelp, and for every 40 ms since Play (timed by a
+ * Stopwatch, as LibVLC's Time moves in coarse steps) the current frame goes through
+ * CaptrueImageHelp into the writers that UploadThem prepared. The dialog shows the progress and
+ * closes with true at the end of the video, or false when cancelled.
  */
 using System;
+using System.Diagnostics;
 using System.Threading;
 using System.Windows;
 using ValvoLio.MyClass;
@@ -49,11 +51,19 @@ namespace ValvoLio.Controls.Windows
 
         private void Convert()
         {
-            long next = 0;
+            long next = 40;
+            // Play's Playing event gives VLCPlayHelp a new, still black bitmap, so the first frame
+            // is the one the pause holds.
+            using (var first = vlc.GetBitmap())
+            using (var help = new CaptrueImageHelp(first))
+            {
+                help.Start();
+            }
+            var watch = Stopwatch.StartNew();
             vlc.Play();
             while (!cancel && !vlc.PlayOnceComplete)
             {
-                long time = vlc.mediaPlay.Time;
+                long time = watch.ElapsedMilliseconds;
                 if (time >= next)
                 {
                     using (var frame = vlc.GetBitmap())
