@@ -81,12 +81,14 @@ namespace DeviceHelp
                             waiters.RemoveAt(i);
                         }
                     }
+                    // Raised to the handlers subscribed when the packet arrived.
                     var received = packet;
+                    var handlers = callBack;
                     raising = raising.ContinueWith(t =>
                     {
                         try
                         {
-                            callBack?.Invoke(received);
+                            handlers?.Invoke(received);
                         }
                         catch (Exception)
                         { }
