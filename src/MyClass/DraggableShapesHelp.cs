@@ -90,13 +90,16 @@ namespace ValvoLio.MyClass
             // 布局尚未完成时的检查
             if (canvas.ActualWidth == 0 || canvas.ActualHeight == 0)
             {
-                // 使用Dispatcher延迟执行
-                canvas.Dispatcher.BeginInvoke(new Action(() =>
+                // Runs again once the canvas has a size, rather than polling the dispatcher.
+                SizeChangedEventHandler sizeChanged = null;
+                sizeChanged = (sender, e) =>
                 {
+                    canvas.SizeChanged -= sizeChanged;
                     // 重新计算后添加
                     AddRectangle(strokeColor, width, height);
-                }), System.Windows.Threading.DispatcherPriority.Loaded);
-                // While the canvas has no size yet, the call is queued at Loaded priority and null
+                };
+                canvas.SizeChanged += sizeChanged;
+                // While the canvas has no size yet, the call waits for its next size change and null
                 // is returned; the rectangle created later is not handed back to this caller.
                 return null;
             }
@@ -105,8 +108,9 @@ namespace ValvoLio.MyClass
             double containerHeight = canvas.ActualHeight;
 
             // 计算最大允许尺寸（单边留20px边距）
-            double maxAllowedWidth = containerWidth - 40;
-            double maxAllowedHeight = containerHeight - 40;
+            // A canvas under 40 px leaves no room, so the limit stops at 0 instead of below.
+            double maxAllowedWidth = Math.Max(0, containerWidth - 40);
+            double maxAllowedHeight = Math.Max(0, containerHeight - 40);
 
             // 自动调整尺寸避免超出边界
             double scaleFactor = 1.0;

@@ -122,14 +122,16 @@ namespace ValvoLio.MyClass
         /// <returns>运行目录</returns>
         public static string GetServiceFilePath(string serviceName = "")
         {
-            // There is no try here, so a missing key or value throws to the caller; UnInstall
-            // catches that.
+            // There is no try here, so a missing key or value throws to the caller.
             string filePath = @"SYSTEM\CurrentControlSet\Services\" + serviceName;
 
             // ImagePath is read with its quotes removed and treated as a file path; only its
             // folder is returned.
-            var f = new FileInfo(Registry.LocalMachine.OpenSubKey(filePath).GetValue("ImagePath").ToString().Replace("\"", string.Empty));
-            return f.Directory.ToString();
+            using (var key = Registry.LocalMachine.OpenSubKey(filePath))
+            {
+                var f = new FileInfo(key.GetValue("ImagePath").ToString().Replace("\"", string.Empty));
+                return f.Directory.ToString();
+            }
         }
 
         /// <summary>
@@ -140,8 +142,11 @@ namespace ValvoLio.MyClass
         public static string GetServiceFileFullName(string serviceName = "")
         {
             string filePath = @"SYSTEM\CurrentControlSet\Services\" + serviceName;
-            var f = new FileInfo(Registry.LocalMachine.OpenSubKey(filePath).GetValue("ImagePath").ToString().Replace("\"", string.Empty));
-            return f.FullName;
+            using (var key = Registry.LocalMachine.OpenSubKey(filePath))
+            {
+                var f = new FileInfo(key.GetValue("ImagePath").ToString().Replace("\"", string.Empty));
+                return f.FullName;
+            }
         }
 
         /// <summary>
@@ -161,13 +166,12 @@ namespace ValvoLio.MyClass
                     return false;
                 }
 
-                // The executable is expected to be named after the service and to sit in the
-                // folder recorded in ImagePath.
-                var path = GetServiceFilePath(serviceName);
+                // The executable is the file recorded in ImagePath, whatever its name.
+                var path = GetServiceFileFullName(serviceName);
                 using (AssemblyInstaller installer = new AssemblyInstaller())
                 {
                     installer.UseNewContext = true;
-                    installer.Path = Path.Combine(path, serviceName + ".exe");
+                    installer.Path = path;
                     installer.Uninstall(null);
                 }
 
@@ -303,10 +307,10 @@ namespace ValvoLio.MyClass
                     // every 100 ms.
                     sc = GetService(serviceName);
                     if (sc == null) return true;//服务不存在
-                    if (sc.Status == ServiceControllerStatus.Running)
+                    if (sc.Status == ServiceControllerStatus.Running || sc.Status == ServiceControllerStatus.Paused)
                     {
-                        // Stop is sent whenever Running is seen, and the loop then waits for
-                        // Stopped.
+                        // Stop is sent whenever Running or Paused is seen, and the loop then waits
+                        // for Stopped.
                         sc.Stop();
                     }
                     else

@@ -1,10 +1,10 @@
 /*
  * Plays media through LibVLC with the volume at zero and has every decoded frame written straight
  * into a GDI+ bitmap, which GetBitmap hands out as a copy. The Play overloads parse the file, set
- * Width and Height, and start playback. The Playing event then builds the bitmap at that size and
- * installs the Lock, Unlock and Display callbacks. _frameLock guards the bitmap across the
+ * Width and Height, build the bitmap at that size and install the Lock, Unlock and Display
+ * callbacks (OnPlaying) before playback starts. _frameLock guards the bitmap across the
  * callbacks, the events and GetBitmap. Stopped disposes the bitmap, so GetBitmap returns null once
- * playback has stopped.
+ * playback has stopped, and Lock builds a new one when playback starts again.
  */
 using System;
 using System.Linq;
@@ -65,6 +65,11 @@ namespace ValvoLio.MyClass
         }
         readonly object _frameLock = new object();
         /// <summary>
+        /// Held while Display pauses and while Stop clears IsPause, so no pause is sent while Stop
+        /// waits for the video thread.
+        /// </summary>
+        readonly object _pauseLock = new object();
+        /// <summary>
         /// Size used for the next bitmap and video format; these defaults apply until a Play
         /// overload sets the values.
         /// </summary>
@@ -80,9 +85,6 @@ namespace ValvoLio.MyClass
             _mediaPlayer = new MediaPlayer(_libVLC);
 
             // 注册事件处理方法
-            _mediaPlayer.Playing += OnPlaying;
-            // Playing must be handled, because that is where the frame buffer and the callbacks
-            // are set up.
             _mediaPlayer.Stopped += OnStopped;
 
             // 将音量设置为 0
@@ -138,6 +140,7 @@ namespace ValvoLio.MyClass
             // nothing plays.
             if (media.Tracks.Length == 0)
             {
+                media.Dispose();
                 return false;
             }
             var videoTrack = media.Tracks.FirstOrDefault(t => t.TrackType == TrackType.Video);
@@ -157,13 +160,18 @@ namespace ValvoLio.MyClass
                     Width = 1920;
                 if (Height == 0)
                     Height = 1080;
+                Stop();
                 // With autoPlay false, playback still starts, and Display pauses it after the
                 // first frame so the bitmap holds that frame.
                 IsPause = !autoPlay;
+                OnPlaying(this, EventArgs.Empty);
                 _mediaPlayer.Play(media);
+                // The player keeps its own reference to the media.
+                media.Dispose();
                 return true;
             }
 
+            media.Dispose();
             return false;
         }
 
@@ -181,6 +189,7 @@ namespace ValvoLio.MyClass
             }
             if (media.Tracks.Length == 0)
             {
+                media.Dispose();
                 return false;
             }
             var videoTrack = media.Tracks.FirstOrDefault(t => t.TrackType == TrackType.Video);
@@ -193,10 +202,14 @@ namespace ValvoLio.MyClass
                 Height = (uint)height;
 
                 
+                Stop();
+                OnPlaying(this, EventArgs.Empty);
                 _mediaPlayer.Play(media);
+                media.Dispose();
                 return true;
             }
 
+            media.Dispose();
             return false;
         }
 
@@ -204,6 +217,7 @@ namespace ValvoLio.MyClass
         {
             try
             {
+                lock (_pauseLock) IsPause = false;
                 _mediaPlayer.Stop();
             }
             catch { }
@@ -245,12 +259,13 @@ namespace ValvoLio.MyClass
                     _frameBitmap.Dispose();
                     _frameBitmap = null;
                 }
-                // Every Playing event, including a resume after Pause, replaces the bitmap with a
-                // fresh one of the current Width×Height.
+                // Each Play overload replaces the bitmap with a fresh one of the current
+                // Width×Height once the old playback has stopped; a resume after Pause keeps it.
                 _frameBitmap = new Bitmap((int)Width, (int)Height, PixelFormat.Format32bppRgb);
             }
             // RV32 uses 4 bytes per pixel, so the row pitch is Width*4, e.g. 7680 bytes for a
-            // width of 1920. This matches the stride of the 32bpp bitmap.
+            // width of 1920. This matches the stride of the 32bpp bitmap. Both are set before
+            // playback starts, as the video output reads them when it opens.
             _mediaPlayer.SetVideoFormat("RV32", Width, Height, Width * 4);
             _mediaPlayer.SetVideoCallbacks(Lock, Unlock, Display);
         }
@@ -258,6 +273,8 @@ namespace ValvoLio.MyClass
         {
             lock (_frameLock)
             {
+                if (_frameBitmap == null)
+                    _frameBitmap = new Bitmap((int)Width, (int)Height, PixelFormat.Format32bppRgb);
                 var data = _frameBitmap.LockBits(new Rectangle(0, 0, _frameBitmap.Width, _frameBitmap.Height),
                     ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
                 // The first plane pointer is set to the locked bitmap memory, so LibVLC decodes
@@ -277,6 +294,7 @@ namespace ValvoLio.MyClass
                     {
                         _frameBitmap.UnlockBits(new BitmapData());
                         isLock = false;
+                        Monitor.PulseAll(_frameLock);
                     }
                 }
             }
@@ -284,11 +302,15 @@ namespace ValvoLio.MyClass
         private void Display(System.IntPtr opaque, System.IntPtr picture)
         {
             // Runs once per displayed frame. IsPause is cleared before pausing, so only the first
-            // frame after Play triggers a pause.
-            if (IsPause)
+            // frame after Play triggers a pause. A Stop that has cleared IsPause finds no pause to
+            // wait for, as a LibVLC call from here would wait for that Stop in turn.
+            lock (_pauseLock)
             {
-                IsPause = false;
-                mediaPlay.Pause();
+                if (IsPause)
+                {
+                    IsPause = false;
+                    mediaPlay.Pause();
+                }
             }
         }
 
@@ -302,6 +324,8 @@ namespace ValvoLio.MyClass
             {
                 try
                 {
+                    // Waits while a frame is being written, as a locked bitmap cannot be cloned.
+                    while (isLock && Monitor.Wait(_frameLock, 100)) { }
                     // A clone is returned so the caller can keep it while later frames overwrite
                     // the internal buffer; any failure from Clone gives null.
                     return _frameBitmap == null ? null : (Bitmap)_frameBitmap.Clone();

@@ -86,25 +86,50 @@ namespace ValvoLio.Tests
         [Fact]
         public void VLCPlayHelpShowsTheFirstFrameThenPlaysToTheEnd()
         {
-            // Data/short.mp4: 64x48, 0.6 s red then 0.6 s blue.
+            // Data/short.mp4: 64x48 at 2 frames a second, 1 s red then 1 s blue.
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "short.mp4");
             using (var vlc = new VLCPlayHelp())
             {
-                Assert.True(vlc.Play(path, false));
-                Assert.Equal(64u, vlc.Width);
-                Assert.True(WaitFor(() =>
+                Func<bool> red = () =>
                 {
                     using (var frame = vlc.GetBitmap()) return frame != null && frame.GetPixel(32, 24).R > 200;
-                }, 10000));
+                };
+                Assert.True(vlc.Play(path, false));
+                Assert.Equal(64u, vlc.Width);
+                Assert.True(WaitFor(red, 10000));
                 Thread.Sleep(1500);
                 Assert.False(vlc.PlayOnceComplete);
-                using (var frame = vlc.GetBitmap())
-                {
-                    Assert.True(frame.GetPixel(32, 24).R > 200);
-                }
+                Assert.True(red());
                 vlc.Play();
+                // Resuming keeps the paused frame until the next one is written (null once ended).
+                for (var watch = Stopwatch.StartNew(); watch.ElapsedMilliseconds < 300;)
+                {
+                    using (var frame = vlc.GetBitmap())
+                    {
+                        if (frame == null) break;
+                        var pixel = frame.GetPixel(32, 24);
+                        Assert.True(pixel.R > 200 || pixel.B > 200, pixel.ToString());
+                    }
+                }
                 Assert.True(WaitFor(() => vlc.PlayOnceComplete, 10000));
+                vlc.Stop();
+                vlc.Play();
+                Assert.True(WaitFor(red, 10000));
             }
+            // Loading one video after another, even while the last one pauses at its first frame.
+            var loads = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var vlc = new VLCPlayHelp())
+                {
+                    for (int i = 0; i < 5; i++)
+                    {
+                        vlc.Stop();
+                        Assert.True(vlc.Play(path, false));
+                        Thread.Sleep(i * 10);
+                    }
+                }
+            });
+            Assert.True(loads.Wait(30000));
         }
 
         [Fact]

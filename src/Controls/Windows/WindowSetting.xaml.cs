@@ -126,12 +126,14 @@ namespace ValvoLio.Controls.Windows
             try
             {
                 // Checked means 1 and unchecked 0. The device is told only when the value actually
-                // changes.
+                // changes, and the value is kept only once it was sent; otherwise the box goes back.
                 int val = (this.btnTemperature.IsChecked == true) ? 1 : 0;
                 if (GlobalObject.systemConfig.TemperatureType!= val)
                 {
-                    GlobalObject.systemConfig.TemperatureType = val;
-                    COMMHelp.Singleton.SetTemperatureType(val, 0);
+                    if (COMMHelp.Singleton.SetTemperatureType(val, 0))
+                        GlobalObject.systemConfig.TemperatureType = val;
+                    else
+                        this.btnTemperature.IsChecked = GlobalObject.systemConfig.TemperatureType != 0;
                 }
             }
             catch(Exception)

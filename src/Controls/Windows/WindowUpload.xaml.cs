@@ -52,8 +52,7 @@ namespace ValvoLio.Controls.Windows
         private void Convert()
         {
             long next = 40;
-            // Play's Playing event gives VLCPlayHelp a new, still black bitmap, so the first frame
-            // is the one the pause holds.
+            // The first frame is the one the pause holds, taken before Play moves on from it.
             using (var first = vlc.GetBitmap())
             using (var help = new CaptrueImageHelp(first))
             {
