@@ -33,12 +33,8 @@ namespace ValvoLio.MyClass
                 // from scrolling is swallowed.
                 if (scrollViewer != null)
                 {
-                    double newValue;
-                    object newVal = e.NewValue;
-
-                    if (newVal is double)
+                    if (e.NewValue is double newValue)
                     {
-                        newValue = (double)newVal;
                         scrollViewer.ScrollToVerticalOffset(newValue);
                     }
                 }

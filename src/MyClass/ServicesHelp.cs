@@ -97,8 +97,7 @@ namespace ValvoLio.MyClass
                 using (AssemblyInstaller installer = new AssemblyInstaller())
                 {
                     installer.UseNewContext = true;
-                    // With a single element, Path.Combine returns servicePath unchanged.
-                    installer.Path = Path.Combine(new[] { servicePath });
+                    installer.Path = servicePath;
                     IDictionary savedState = new Hashtable();
                     installer.Install(savedState);
                 }

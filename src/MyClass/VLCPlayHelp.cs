@@ -132,7 +132,7 @@ namespace ValvoLio.MyClass
             media.Parse(MediaParseOptions.ParseNetwork);
             // Polls every 20 ms until parsing finishes or about delay ms have passed; with the
             // default 500 that is at most 25 waits.
-            for (int i = delay, c = 0; media.IsParsed == false && c < i; c += 20)
+            for (int c = 0; media.IsParsed == false && c < delay; c += 20)
             {
                 Thread.Sleep(20);
             }
