@@ -151,8 +151,8 @@ namespace ValvoLio.Controls.Windows
             draggableHelp = new DraggableShapesHelp(MainCanvas);
             this.DataContext = LanguageNotify.Singleton;
             this.recordingDispatcher = new System.Windows.Threading.DispatcherTimer();
-            // Sets 0.0416666679084301 s, about 41.7 ms, between frame captures.
-            this.recordingDispatcher.Interval = System.TimeSpan.FromSeconds(0.0416666679084301);
+            // 24 frame captures a second, about 41.7 ms apart.
+            this.recordingDispatcher.Interval = System.TimeSpan.FromSeconds(1f / 24);
             this.recordingDispatcher.Tick += new EventHandler(this.recordingDispatcher_Tick);
             playDispatcher = new System.Windows.Threading.DispatcherTimer();
             playDispatcher.Interval = System.TimeSpan.FromSeconds(0.5f);
@@ -168,11 +168,6 @@ namespace ValvoLio.Controls.Windows
                         if (this.videoPressDown == false)
                             this.videoPress.Value = this.captrue.GetVideoPosition();
                         this.videoPressTime.Text = this.captrue.GetVideoPositionString() + "/" + this.captrue.GetVideoDurationString();
-                    }
-                    if (recordingDispatcher.IsEnabled)
-                    {
-                        var tick = Environment.TickCount - recordingStartTime;
-                        var sp = TimeSpan.FromMilliseconds(tick);
                     }
                 }
                 catch (Exception)
@@ -427,10 +422,10 @@ namespace ValvoLio.Controls.Windows
                 {
                     StopRecording();
                 }
-                var ticktem = Environment.TickCount;
+                var captureStartTick = Environment.TickCount;
                 // Grabs the current video frame and queues it for the capture thread.
                 CaptrueImageHelp.Add(new CaptrueImageHelp(this.captrue.CaptrueFrameBitmap()));
-                Console.WriteLine(Environment.TickCount - ticktem);
+                Console.WriteLine(Environment.TickCount - captureStartTick);
             }catch(Exception)
             { }
         }
@@ -602,7 +597,7 @@ namespace ValvoLio.Controls.Windows
                     // save starts from the "nothing recorded" state.
                     if (CaptrueImageHelp.imageFileWrites != null)
                     {
-                        foreach (DeviceHelp.Image.ImageFile.ImageFileWrite iiii in CaptrueImageHelp.imageFileWrites) iiii.Dispose();
+                        foreach (DeviceHelp.Image.ImageFile.ImageFileWrite imageFileWrite in CaptrueImageHelp.imageFileWrites) imageFileWrite.Dispose();
                         CaptrueImageHelp.imageFileWrites = null;
                     }
                     // Listeners hear of success before playback stops and the window hides.
