@@ -133,17 +133,17 @@ namespace ValvoLio.Controls.MyControls
             {
                 // Renaming needs an LcdConfig in Tag; without one, Enter only closes the editor
                 // and the label keeps its old text.
-                var logConfig = this.Tag as LcdConfig;
-                if (logConfig != null)
+                var lcdConfig = this.Tag as LcdConfig;
+                if (lcdConfig != null)
                 {
                     // A blank or whitespace-only name falls back to the config's UUID, so the
                     // label never ends up empty; a non-blank name is stored untrimmed.
                     if (string.IsNullOrEmpty(EditText.Text.Trim()))
                     {
-                        EditText.Text = logConfig.GetUUID();
+                        EditText.Text = lcdConfig.GetUUID();
                     }
                     this.txtNo.Text = EditText.Text;
-                    logConfig.SetLcdName(EditText.Text);
+                    lcdConfig.SetLcdName(EditText.Text);
                 }
                 ExitEditMode();
             }

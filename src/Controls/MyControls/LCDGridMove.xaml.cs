@@ -72,10 +72,10 @@ namespace ValvoLio.Controls.MyControls
                 // mode, or no selected config, hides every panel.
                 if (GlobalObject.NowSelectLcdconfig != null && GlobalObject.NowSelectLcdconfig.StackedMode == 6)
                 {
-                    var ss = GlobalObject.NowSelectLcdconfig.GetDrawStacked(6) as DrawStacked6;
-                    if (ss != null)
+                    var drawStacked6 = GlobalObject.NowSelectLcdconfig.GetDrawStacked(6) as DrawStacked6;
+                    if (drawStacked6 != null)
                     {
-                        var items = ss.GetItemsBmp(GlobalObject.drawStacked.dataRecords.ToArray(), System.Drawing.Color.Transparent, GlobalObject.systemConfig.TemperatureType, GlobalObject.NowSelectLcdconfig.GetWidth(), GlobalObject.NowSelectLcdconfig.GetHeight());
+                        var items = drawStacked6.GetItemsBmp(GlobalObject.drawStacked.dataRecords.ToArray(), System.Drawing.Color.Transparent, GlobalObject.systemConfig.TemperatureType, GlobalObject.NowSelectLcdconfig.GetWidth(), GlobalObject.NowSelectLcdconfig.GetHeight());
 
                         var rw = drawItemCanvas.Width;
                         var rh = drawItemCanvas.Height;
@@ -197,9 +197,9 @@ namespace ValvoLio.Controls.MyControls
                 // Moves a panel only while one has been picked and the left button is still down.
                 if (_selectedControl != null && e.LeftButton == MouseButtonState.Pressed)
                 {
-                    Point dismouse = e.GetPosition(drawItemCanvas);
-                    double mouseX = dismouse.X;
-                    double mouseY = dismouse.Y;
+                    Point mousePosition = e.GetPosition(drawItemCanvas);
+                    double mouseX = mousePosition.X;
+                    double mouseY = mousePosition.Y;
                     // Puts the panel's center at the mouse position.
                     var xx = mouseX - _selectedControl.ActualWidth / 2;
                     var yy = mouseY - _selectedControl.ActualHeight / 2;

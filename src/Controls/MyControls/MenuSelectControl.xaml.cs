@@ -55,45 +55,45 @@ namespace ValvoLio.Controls.MyControls
         {
             MenuItemControl control = new MenuItemControl();
             control.Image = GlobalObject.DataRecordTypeToImage(dataRecordType);
-            string stxt = "";
+            string bindingPath = "";
             // Each listed type maps to a property name used as a binding path; any other value
             // gets an empty name, so its button gets no binding and no caption.
             switch (dataRecordType)
             {
-                case DataRecordType.None: stxt = "DataRecordType_None";
+                case DataRecordType.None: bindingPath = "DataRecordType_None";
                     break;
-                case DataRecordType.TemperatureCPU: stxt = "DataRecordType_TemperatureCPU";
+                case DataRecordType.TemperatureCPU: bindingPath = "DataRecordType_TemperatureCPU";
                     break;
-                case DataRecordType.TemperatureGPU: stxt = "DataRecordType_TemperatureGPU";
+                case DataRecordType.TemperatureGPU: bindingPath = "DataRecordType_TemperatureGPU";
                     break;
-                case DataRecordType.UsageRateCPU: stxt = "DataRecordType_UsageRateCPU";
+                case DataRecordType.UsageRateCPU: bindingPath = "DataRecordType_UsageRateCPU";
                     break;
-                case DataRecordType.UsageRateGPU: stxt = "DataRecordType_UsageRateGPU";
+                case DataRecordType.UsageRateGPU: bindingPath = "DataRecordType_UsageRateGPU";
                     break;
-                case DataRecordType.PowerCPU: stxt = "DataRecordType_PowerCPU";
+                case DataRecordType.PowerCPU: bindingPath = "DataRecordType_PowerCPU";
                     break;
-                case DataRecordType.FanSpeed: stxt = "DataRecordType_FanSpeed";
+                case DataRecordType.FanSpeed: bindingPath = "DataRecordType_FanSpeed";
                     break;
-                case DataRecordType.ColockCPU: stxt = "DataRecordType_ColockCPU";
+                case DataRecordType.ColockCPU: bindingPath = "DataRecordType_ColockCPU";
                     break;
-                case DataRecordType.ColockGPU: stxt = "DataRecordType_ColockGPU";
+                case DataRecordType.ColockGPU: bindingPath = "DataRecordType_ColockGPU";
                     break;
-                case DataRecordType.UsageRateRAM: stxt = "DataRecordType_UsageRateRAM";
+                case DataRecordType.UsageRateRAM: bindingPath = "DataRecordType_UsageRateRAM";
                     break;
-                case DataRecordType.NetworkUp: stxt = "DataRecordType_NetworkUp";
+                case DataRecordType.NetworkUp: bindingPath = "DataRecordType_NetworkUp";
                     break;
-                case DataRecordType.NetworkDown: stxt = "DataRecordType_NetworkDown";
+                case DataRecordType.NetworkDown: bindingPath = "DataRecordType_NetworkDown";
                     break;
-                default: stxt = "";
+                default: bindingPath = "";
                     break;
             }
-            if (!string.IsNullOrEmpty(stxt))
+            if (!string.IsNullOrEmpty(bindingPath))
             {
                 // The binding has no Source, so its path resolves against the DataContext the
                 // button inherits; OneWay carries values only from that context to the button.
                 var binding = new System.Windows.Data.Binding
                 {
-                    Path = new PropertyPath(stxt),
+                    Path = new PropertyPath(bindingPath),
                     Mode = System.Windows.Data.BindingMode.OneWay
                 };
                 System.Windows.Data.BindingOperations.SetBinding(

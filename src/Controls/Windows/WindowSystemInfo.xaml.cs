@@ -301,23 +301,24 @@ namespace ValvoLio.Controls.Windows
                 type = StackedGraphics.DataRecordType.UploadNetwork;
                 values = GlobalObject.drawStacked.GetValues(type, 60, 1);
                 value = values[values.Length - 1];
-                // ToNetworkBytesName fills fv with a scaled value and fn with its unit label,
-                // which replaces the "Kbps" placeholder.
-                float fv = 0;
-                string fn = null;
-                StackedGraphics.DrawStackedHelp.ToNetworkBytesName(value, ref fv, ref fn);
+                // ToNetworkBytesName fills unitValue with a scaled value and unitName with its unit
+                // label, which replaces the "Kbps" placeholder.
+                float unitValue = 0;
+                string unitName = null;
+                StackedGraphics.DrawStackedHelp.ToNetworkBytesName(value, ref unitValue, ref unitName);
                 chart7.SetData(StackedGraphics.DrawStackedHelp.FormatRate(values, type));
-                chart7.Txt1_1 = fv.ToString("0");
-                chart7.Txt2 = fn;
+                chart7.Txt1_1 = unitValue.ToString("0");
+                chart7.Txt2 = unitName;
 
                 type = StackedGraphics.DataRecordType.DownloadNetwork;
                 values = GlobalObject.drawStacked.GetValues(type, 60, 1);
                 value = values[values.Length - 1];
-                // The same fv and fn are reused and overwritten for the receive chart.
-                StackedGraphics.DrawStackedHelp.ToNetworkBytesName(value, ref fv, ref fn);
+                // The same unitValue and unitName are reused and overwritten for the receive
+                // chart.
+                StackedGraphics.DrawStackedHelp.ToNetworkBytesName(value, ref unitValue, ref unitName);
                 chart8.SetData(StackedGraphics.DrawStackedHelp.FormatRate(values, type));
-                chart8.Txt1_1 = fv.ToString("0");
-                chart8.Txt2 = fn;
+                chart8.Txt1_1 = unitValue.ToString("0");
+                chart8.Txt2 = unitName;
             } catch (Exception ex) {
 
             }
